@@ -1,0 +1,67 @@
+using JYModel;
+using System;
+using System.Xml;
+
+namespace GalveBex 
+{
+    public static class CSystemParam
+    {
+
+        private static string despass = "System32";
+
+
+        public static void DefaultSet()
+        {
+        }
+
+        /// <summary>
+        /// Loads the file only when it exists and does not read any values from it. Every error is
+        /// swallowed.
+        /// </summary>
+        public static void getInfo()
+        {
+            try
+            {
+                string str = AppDomain.CurrentDomain.BaseDirectory + "Config\\JY_SystemParam.xml";
+                if (!System.IO.File.Exists(str))
+                {
+                    return;
+                }
+                XmlDocument document = new XmlDocument();
+                // With no resolver set, the document never fetches external DTDs or entities while
+                // it loads.
+                document.XmlResolver = null;
+                document.Load(str);
+                XmlNode documentElement = document.DocumentElement;
+                documentElement.Name.Trim().Equals("SystemParam");
+                DefaultSet();
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Writes an empty SystemParam root with a GBK declaration, overwriting any existing file.
+        /// It fails silently when the Config folder does not exist.
+        /// </summary>
+        public static void setInfo()
+        {
+            try
+            {
+                string str = AppDomain.CurrentDomain.BaseDirectory + "Config\\JY_SystemParam.xml";
+                XmlDocument document = new XmlDocument();
+                XmlDeclaration newChild = document.CreateXmlDeclaration("1.0", "GBK", null);
+                document.AppendChild(newChild);
+                XmlElement element = document.CreateElement("", "SystemParam", "");
+                document.AppendChild(element);
+                document.Save(str);
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using JYDAL;
+using System;
+using System.Collections.Generic;
+
+namespace JYWCFServer
+{
+    /// <summary>
+    /// 后台数据实时显示服务
+    /// </summary>
+    public class JYDBService : IJYDBService
+    {
+        public string DoWork()
+        {
+            return "JYDBService" + System.DateTime.Now;
+        }
+
+        public string DBExecuteDataSet(string sql, string inparam)
+        {
+            return CDBExcJson.ExecuteDataSet(sql, inparam);
+        }
+
+        public string DBExecuteDataTable(string sql, string inparam)
+        {
+            return CDBExcJson.ExecuteDataTable(sql, inparam);
+        }
+
+        public string DBExecuteNonQuery(string sql, string inparam)
+        {
+            return CDBExcJson.ExecuteNonQuery(sql, inparam);
+        }
+
+        public string ExecuteScalar(string sql, string inparam)
+        {
+            return CDBExcJson.ExecuteScalar(sql, inparam);
+        }
+
+        public List<CEquipNowInfo> AllEquipInfoNow()
+        {
+            return null;
+        }
+    }
+}
