@@ -4,8 +4,6 @@ using System.Threading;
 using GalveBex;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace welnovan.Tests
 {
     public class GalveBexTests

@@ -36,10 +36,10 @@ namespace welnovan
         }
         private void FrmMain_Shown(object sender, EventArgs e)
         {
-            //启动数据库
-            CDBHelp.ProviderType = JYDbUtility.DbProviderType.SQLServer;
-            // Index 2 of the default connection strings goes with DbProvider = 2 below; change
-            // both together.
+            //启动SQLite数据库
+            CDBHelp.ProviderType = JYDbUtility.DbProviderType.SQLite;
+            // Index 2 (SQLite) of the default connection strings goes with this ProviderType and
+            // DbProvider = 2 below; change all three together.
             CDBHelp.ConnStr = JYDbUtility.DbProviderInfo.dbDefaultConnStr[2];
             CSysConfig.DbProvider = 2;
             CSysConfig.DbConnStr = CDBHelp.ConnStr;
