@@ -95,10 +95,10 @@ namespace SocketServer
                     PrevRcvTime = DateTime.Now;
                     PrevSndTime = DateTime.Now.AddSeconds(-600);
                     ConnectTime = DateTime.Now;
-                    CLogQueue.AddLog(LogType.LogType_Debug, string.Format("新IP登录：{0}", m_connectSocket.RemoteEndPoint.ToString()));
+                    CLogQueue.AddLog(LogType.debug, string.Format("新IP登录：{0}", m_connectSocket.RemoteEndPoint.ToString()));
                     m_EquipNowModel.AITime = DateTime.Now.AddSeconds(-JYAppConfig.CSysConfig.CycleTime + 1);
                 }
-                JYAppConfig.CJYDelegateThread.EquipTreeThread();
+                JYAppConfig.CJYDelegateThread.EquipTreeThread?.Invoke();
 
                 m_EquipHistoryModel.Clear();
                 m_EquipNowModel.Clear();
@@ -299,14 +299,14 @@ namespace SocketServer
 
 
                                 JYDAL.CDBQueue.AddQueue(m_EventInfoModel);
-                                CLogQueue.AddLog(LogType.LogType_Debug, log);
+                                CLogQueue.AddLog(LogType.debug, log);
 
                                 m_EquipNowModel.AITime = DateTime.Now.AddSeconds(-60);
                                 m_EquipNowModel.SN = SN;
                                 m_EquipNowModel.ip = m_connectSocket.RemoteEndPoint.ToString();
                                 EquipServer.CEquipServer.UpdateEquipInfo(m_EquipNowModel);
 
-                                JYAppConfig.CJYDelegateThread.EquipTreeThread();
+                                JYAppConfig.CJYDelegateThread.EquipTreeThread?.Invoke();
                             }
 
                             if (SN != m_EquipUNIDModel.sn)//设备切换
@@ -327,10 +327,10 @@ namespace SocketServer
                                     DateTime.Now, string.Format("设备[{0}][{1}]登录，异常SN{2}", m_EquipUNIDModel.sn, m_connectSocket.RemoteEndPoint.ToString(), SN));
 
                                 JYDAL.CDBQueue.AddQueue(m_EventInfoModel);
-                                CLogQueue.AddLog(LogType.LogType_Debug, log);
+                                CLogQueue.AddLog(LogType.debug, log);
 
                                 SN = "";
-                                JYAppConfig.CJYDelegateThread.EquipTreeThread();
+                                JYAppConfig.CJYDelegateThread.EquipTreeThread?.Invoke();
                                 break;
                             }
                             if (m_EquipUNIDModel.ainum == 0)
@@ -450,14 +450,14 @@ namespace SocketServer
                 case CModbusCode.CMBC_READ_DO_Regs:
                     if (JYAppConfig.CAppInfo.SelEquip == SN)
                     {
-                        JYAppConfig.CJYDelegateThread.EquipDOThread();
+                        JYAppConfig.CJYDelegateThread.EquipDOThread?.Invoke();
                     }
                     break;
 
                 case CModbusCode.CMBC_READ_DI_Regs:
                     if (JYAppConfig.CAppInfo.SelEquip == SN)
                     {
-                        JYAppConfig.CJYDelegateThread.EquipDIThread();
+                        JYAppConfig.CJYDelegateThread.EquipDIThread?.Invoke();
                     }
                     break;
 
@@ -466,15 +466,15 @@ namespace SocketServer
                     {
                         if (JYAppConfig.CAppInfo.SelEquip == SN)
                         {
-                            JYAppConfig.CJYDelegateThread.EquipDOThread();
-                            JYAppConfig.CJYDelegateThread.EquipDIThread();
+                            JYAppConfig.CJYDelegateThread.EquipDOThread?.Invoke();
+                            JYAppConfig.CJYDelegateThread.EquipDIThread?.Invoke();
                         }
                     }
                     else if (mreg.regnum == m_EquipUNIDModel.aireturnnum)
                     {
                         if (JYAppConfig.CAppInfo.SelEquip == SN)
                         {
-                            JYAppConfig.CJYDelegateThread.EquipAIThread();
+                            JYAppConfig.CJYDelegateThread.EquipAIThread?.Invoke();
                         }
                     }
                     break;
@@ -482,7 +482,7 @@ namespace SocketServer
                 case CModbusCode.CMBC_WRITE_DO_Reg:
                     if (JYAppConfig.CAppInfo.SelEquip == SN)
                     {
-                        JYAppConfig.CJYDelegateThread.EquipDOThread();
+                        JYAppConfig.CJYDelegateThread.EquipDOThread?.Invoke();
                     }
                     break;
                 default:
@@ -629,6 +629,15 @@ namespace SocketServer
                     JYDAL.CDBQueue.AddQueue(m_EventInfoModel_OPRMORE);
                     return WriteDO(code.OprType, mbaddr, code.IO, code.Cnt, code.Time1, code.Time2);
 
+                case "AutoSend":
+                    JYModel.sys_EventInfoModel m_EventInfoModel_AutoSend = new JYModel.sys_EventInfoModel("手动", "设备操作", string.Format("Equip_{0}", SN),
+                    string.Format("自动回传{0}_{1}_{2}", code.Cnt, code.Time1, code.Time2),
+                    DateTime.Now, String.Format("{0}设置自动回传{1}_{2}_{3}", SN, code.Cnt, code.Time1, code.Time2));
+
+                    Log.Info(String.Format("{0}设置自动回传{1}_{2}_{3}", SN, code.Cnt, code.Time1, code.Time2));
+                    JYDAL.CDBQueue.AddQueue(m_EventInfoModel_AutoSend);
+                    return WriteDO(code.OprType, mbaddr, code.IO, code.Cnt, code.Time1, code.Time2);
+
                 case "STATUS":
                     JYModel.sys_EventInfoModel m_EventInfoModel_STATUS = new JYModel.sys_EventInfoModel("手动", "设备操作", string.Format("Equip_{0}", SN),
                     "查询状态",
@@ -660,6 +669,20 @@ namespace SocketServer
                     buffer[0] = 0x00;
                     buffer[1] = 0;
                     return new CModbusReg(addr, CModbusCode.CMBC_WRITE_DO_Reg, io - 1, 1, buffer);
+
+                case "DIR":
+                    buffer = new byte[2];
+                    buffer[0] = (byte)(((m_EquipNowModel.regdo[(io - 1) / 8] >> ((io - 1) & 0x7)) & 1) == 1 ? 0x00 : 0xff);
+                    buffer[1] = 0;
+                    return new CModbusReg(addr, CModbusCode.CMBC_WRITE_DO_Reg, io - 1, 1, buffer);
+
+                case "ADIR":
+                    buffer = new byte[(m_EquipUNIDModel.donum + 7) / 8];
+                    for (int i = 0; i < buffer.Length; i++)
+                    {
+                        buffer[i] = (byte)~m_EquipNowModel.regdo[i];
+                    }
+                    return new CModbusReg(addr, CModbusCode.CMBC_WRITE_MULTI_DO_Regs, 0, m_EquipUNIDModel.donum, buffer);
 
                 case "AOPEN":
                     buffer = new byte[(m_EquipUNIDModel.donum + 7) / 8];
