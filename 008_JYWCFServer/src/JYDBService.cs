@@ -36,7 +36,19 @@ namespace JYWCFServer
 
         public List<CEquipNowInfo> AllEquipInfoNow()
         {
-            return null;
+            List<CEquipNowInfo> list = new List<CEquipNowInfo>();
+            foreach (string key in EquipServer.CEquipServer.m_EquipInfo.Keys)
+            {
+                try
+                {
+                    CEquipNowInfo cent = new CEquipNowInfo();
+                    cent.Copy(EquipServer.CEquipServer.m_EquipInfo[key].m_equipnowmodel);
+                    list.Add(cent);
+                }
+                catch (Exception)
+                { }
+            }
+            return list;
         }
     }
 }
