@@ -39,37 +39,45 @@ namespace welnovan.Tests
             Assert.Equal(count, Convert.ToInt64(Scalar(sql)));
         }
 
+        static bool m_queueStarted;
+
+        /// <summary>
+        /// CDBQueue.Close aborts its thread without waiting, so a restart could leave two threads
+        /// draining the queues: the tests start it once.
+        /// </summary>
+        public static void StartQueue()
+        {
+            if (!m_queueStarted)
+            {
+                m_queueStarted = true;
+                CDBQueue.InitEvent();
+            }
+        }
+
         [Fact]
         public void CDBQueueLandsEachRecordInItsTable()
         {
-            CDBQueue.InitEvent();
-            try
-            {
-                sys_EquipNowModel now = new sys_EquipNowModel();
-                now.SN = "SN1";
-                now.regai[15] = 2.5;
-                now.regdo[0] = 5;
-                sys_EquipHistoryModel history = new sys_EquipHistoryModel();
-                history.Copy(now);
-                CDBQueue.AddQueue(now);
-                CDBQueue.AddQueue(history);
-                CDBQueue.AddQueue(new sys_EventInfoModel("登录", "设备登录", "Equip_SN1", "info", DateTime.Now, "remark"));
-                CDBQueue.AddQueue(new sys_EquipEventModel { SN = "SN1", EventType = "t", EventInfo = "i", EventTime = DateTime.Now, Remark = "r" });
-                WaitFor("SELECT count(*) FROM equip_history WHERE SN='SN1' AND regai16=2.5", 1);
-                WaitFor("SELECT count(*) FROM info_event WHERE EventID='Equip_SN1' AND EventLevel='登录'", 1);
-                WaitFor("SELECT count(*) FROM equip_event WHERE SN='SN1'", 1);
-                WaitFor("SELECT count(*) FROM equip_now WHERE SN='SN1' AND regdo1=5", 1);
-                sys_EquipNowModel again = new sys_EquipNowModel();
-                again.SN = "SN1";
-                again.regdo[0] = 6;
-                CDBQueue.AddQueue(again);
-                WaitFor("SELECT count(*) FROM equip_now WHERE SN='SN1' AND regdo1=6", 1);
-                Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT count(*) FROM equip_now")));
-            }
-            finally
-            {
-                CDBQueue.Close();
-            }
+            StartQueue();
+            sys_EquipNowModel now = new sys_EquipNowModel();
+            now.SN = "SN1";
+            now.regai[15] = 2.5;
+            now.regdo[0] = 5;
+            sys_EquipHistoryModel history = new sys_EquipHistoryModel();
+            history.Copy(now);
+            CDBQueue.AddQueue(now);
+            CDBQueue.AddQueue(history);
+            CDBQueue.AddQueue(new sys_EventInfoModel("登录", "设备登录", "Equip_SN1", "info", DateTime.Now, "remark"));
+            CDBQueue.AddQueue(new sys_EquipEventModel { SN = "SN1", EventType = "t", EventInfo = "i", EventTime = DateTime.Now, Remark = "r" });
+            WaitFor("SELECT count(*) FROM equip_history WHERE SN='SN1' AND regai16=2.5", 1);
+            WaitFor("SELECT count(*) FROM info_event WHERE EventID='Equip_SN1' AND EventLevel='登录'", 1);
+            WaitFor("SELECT count(*) FROM equip_event WHERE SN='SN1'", 1);
+            WaitFor("SELECT count(*) FROM equip_now WHERE SN='SN1' AND regdo1=5", 1);
+            sys_EquipNowModel again = new sys_EquipNowModel();
+            again.SN = "SN1";
+            again.regdo[0] = 6;
+            CDBQueue.AddQueue(again);
+            WaitFor("SELECT count(*) FROM equip_now WHERE SN='SN1' AND regdo1=6", 1);
+            Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT count(*) FROM equip_now")));
         }
 
         [Fact]

@@ -57,7 +57,11 @@ namespace welnovan.Tests
             int trees = 0;
             CJYDelegateThread.EquipTreeDelegate tree = () => Interlocked.Increment(ref trees);
             CJYDelegateThread.EquipTreeThread += tree;
-            CDBQueue.InitEvent();
+            DataTests.StartQueue();
+            using (CDBHelp hp = new CDBHelp())
+            {
+                hp.ExecuteNonQuery("DELETE FROM info_event WHERE EventID='Equip_LOGIN1'", null);
+            }
             try
             {
                 Connect("LOGIN1", 0, false, 3);
@@ -77,7 +81,6 @@ namespace welnovan.Tests
             finally
             {
                 CJYDelegateThread.EquipTreeThread -= tree;
-                CDBQueue.Close();
             }
         }
 
