@@ -127,7 +127,7 @@ namespace welnovan
             try
             {
                 p.StartInfo.UseShellExecute = false;
-                p.StartInfo.FileName = @"JYPlug-in\TracerX-Viewer.exe";
+                p.StartInfo.FileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JYPlug-in", "TracerX-Viewer.exe");
                 p.StartInfo.CreateNoWindow = true;
                 p.Start();
                 // Kept so the process can be killed when the main form closes.
