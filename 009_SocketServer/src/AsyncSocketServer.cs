@@ -157,7 +157,12 @@ namespace SocketServer
                 return;
             }
             token.ReceiveBuffer.WriteBuffer(e.Buffer, e.Offset, e.BytesTransferred);
-            m_activeTime[token] = DateTime.Now;
+            //已在关闭的连接不再加回
+            DateTime last;
+            if (m_activeTime.TryGetValue(token, out last))
+            {
+                m_activeTime.TryUpdate(token, DateTime.Now, last);
+            }
             StartReceive(token);
         }
 
@@ -177,32 +182,29 @@ namespace SocketServer
 
         private static void CloseClientSocket(AsyncSocketUserToken token)
         {
-            lock (token)
+            //只有先移除时间的线程关闭连接，不加锁：ConnectSocket = null 会通过Invoke刷新界面
+            DateTime time;
+            Socket socket = token.ConnectSocket;
+            if (socket == null || !m_activeTime.TryRemove(token, out time))
             {
-                Socket socket = token.ConnectSocket;
-                if (socket == null)
-                {
-                    return;
-                }
-                try
-                {
-                    socket.Shutdown(SocketShutdown.Both);
-                }
-                catch (Exception)
-                {
-                }
-                socket.Close();
-                AsyncSocketUserTokenList.Remove(token);
-                DateTime time;
-                m_activeTime.TryRemove(token, out time);
-                try
-                {
-                    token.ConnectSocket = null;
-                }
-                finally
-                {
-                    m_tokenPool.Push(token);
-                }
+                return;
+            }
+            try
+            {
+                socket.Shutdown(SocketShutdown.Both);
+            }
+            catch (Exception)
+            {
+            }
+            socket.Close();
+            AsyncSocketUserTokenList.Remove(token);
+            try
+            {
+                token.ConnectSocket = null;
+            }
+            finally
+            {
+                m_tokenPool.Push(token);
             }
         }
 
