@@ -29,13 +29,13 @@ namespace JYDbUtility
         public static string[] dbDefaultConnStr = new string[]
         {
             "Data Source=localhost;Initial Catalog=JYDB;Integrated Security=True",
-            "Server=localhost;Port=3306;Database=jydb;User ID=root;Password=",
+            "Server=localhost;Port=3306;Database=jydb;User ID=jydb;Password=jydb",
             "Data Source=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JYDB.db"),
             "Data Source=localhost:1521/XE;User Id=system;Password=",
             "Driver={SQLite3};Database=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JYDB.db"),
             "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JYDB.mdb"),
             "DataSource=localhost;Database=JYDB.fdb;User=SYSDBA;Password=",
-            "Host=localhost;Port=5432;Database=jydb;Username=postgres;Password=",
+            "Host=localhost;Port=5432;Database=jydb;Username=jydb;Password=jydb",
             "Server=localhost:50000;Database=JYDB;UID=db2admin;PWD=",
             "Host=localhost;Service=9088;Server=ol_informix;Database=jydb;User ID=informix;Password=",
             "Data Source=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JYDB.sdf")

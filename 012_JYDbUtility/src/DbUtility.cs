@@ -15,7 +15,7 @@ namespace JYDbUtility
             "System.Data.SqlClient",
             "MySqlConnector",
             "Mono.Data.Sqlite",
-            "System.Data.OracleClient",
+            "Oracle.ManagedDataAccess.Client",
             "System.Data.Odbc",
             "System.Data.OleDb",
             "FirebirdSql.Data.FirebirdClient",
