@@ -148,5 +148,31 @@ namespace welnovan.Tests
             Connect("CLOSE3");
             WaitFor("CLOSE3", m => m.donum == 8);
         }
+    
+        [Fact]
+        public void ConnectionsBeyondTheMaximumAndSilentOnesAreClosed()
+        {
+            CSocketServer.Close();
+            CSysConfig.ConnectMax = 1;
+            CSysConfig.OffLineTime = 2;
+            try
+            {
+                CSocketServer.InitEvent();
+                using (System.Net.Sockets.TcpClient first = new System.Net.Sockets.TcpClient("localhost", CSysConfig.ServerPort))
+                using (System.Net.Sockets.TcpClient second = new System.Net.Sockets.TcpClient("localhost", CSysConfig.ServerPort))
+                {
+                    second.ReceiveTimeout = first.ReceiveTimeout = 8000;
+                    Assert.Equal(0, second.GetStream().Read(new byte[1], 0, 1));
+                    DateTime start = DateTime.Now;
+                    Assert.Equal(0, first.GetStream().Read(new byte[1], 0, 1));
+                    Assert.InRange((DateTime.Now - start).TotalSeconds, 0.5, 5);
+                }
+            }
+            finally
+            {
+                CSysConfig.ConnectMax = 100;
+                CSysConfig.OffLineTime = 600;
+            }
+        }
     }
 }
