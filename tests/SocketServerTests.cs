@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using EquipServer;
 using JYAppConfig;
@@ -76,6 +77,38 @@ namespace welnovan.Tests
                         Thread.Sleep(50);
                     }
                     Assert.Equal(1, Convert.ToInt32(hp.ExecuteScalar("SELECT count(*) FROM info_event WHERE EventID='Equip_LOGIN1'", null)));
+                }
+            }
+            finally
+            {
+                CJYDelegateThread.EquipTreeThread -= tree;
+            }
+        }
+
+        [Fact]
+        public void TheTreeRefreshOfANewConnectionListsIt()
+        {
+            System.Collections.Concurrent.ConcurrentBag<int> ports = new System.Collections.Concurrent.ConcurrentBag<int>();
+            CJYDelegateThread.EquipTreeDelegate tree = () =>
+            {
+                AsyncSocketUserToken[] list = null;
+                AsyncSocketServer.AsyncSocketUserTokenList.CopyList(ref list);
+                foreach (AsyncSocketUserToken token in list.Where(t => t.ConnectSocket != null))
+                {
+                    ports.Add(((System.Net.IPEndPoint)token.ConnectSocket.RemoteEndPoint).Port);
+                }
+            };
+            CJYDelegateThread.EquipTreeThread += tree;
+            try
+            {
+                using (System.Net.Sockets.TcpClient silent = new System.Net.Sockets.TcpClient("localhost", CSysConfig.ServerPort))
+                {
+                    int port = ((System.Net.IPEndPoint)silent.Client.LocalEndPoint).Port;
+                    for (int i = 0; i < 40 && !ports.Contains(port); i++)
+                    {
+                        Thread.Sleep(50);
+                    }
+                    Assert.Contains(port, ports);
                 }
             }
             finally

@@ -108,8 +108,9 @@ namespace SocketServer
                 else
                 {
                     m_activeTime[token] = DateTime.Now;
-                    token.ConnectSocket = socket;
+                    //先加入列表：设置ConnectSocket时刷新的树要列出这个连接
                     AsyncSocketUserTokenList.Add(token);
+                    token.ConnectSocket = socket;
                     StartReceive(token);
                 }
             }
