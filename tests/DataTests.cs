@@ -78,6 +78,23 @@ namespace welnovan.Tests
             CDBQueue.AddQueue(again);
             WaitFor("SELECT count(*) FROM equip_now WHERE SN='SN1' AND regdo1=6", 1);
             Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT count(*) FROM equip_now")));
+            Thread[] producers = new Thread[4];
+            for (int t = 0; t < producers.Length; t++)
+            {
+                producers[t] = new Thread(() =>
+                {
+                    for (int i = 0; i < 100; i++)
+                    {
+                        CDBQueue.AddQueue(new sys_EquipEventModel { SN = "MANY" });
+                    }
+                });
+                producers[t].Start();
+            }
+            foreach (Thread producer in producers)
+            {
+                producer.Join();
+            }
+            WaitFor("SELECT count(*) FROM equip_event WHERE SN='MANY'", 400);
         }
 
         [Fact]
@@ -108,7 +125,8 @@ namespace welnovan.Tests
                 Assert.Equal(expected, hp.SelectDataTableBetweenTime("equip_history", "", 3, begin, end).Rows.Count);
                 DataTable one = hp.SelectDataTableExec("equip_history", "SN", "SN=@SN", new[] { new CDbInParam(DbType.String, "H3", "SN") });
                 Assert.Equal("H3", one.Rows[0]["SN"]);
-                Assert.Equal(1, services.TimeExec("H9", begin, end).Rows.Count);
+                Assert.Equal(0, services.TimeExec("H9", begin, end).Rows.Count);
+                Assert.Equal(1, services.TimeExec("H9", begin.AddDays(-3), end).Rows.Count);
             }
         }
 

@@ -117,7 +117,7 @@ namespace JYDAL
                 {
                     selstr = "*";
                 }
-                int iCount = GetDBTableCount(dbname, selstr, BeginTime, EndTime);
+                int iCount = GetDBTableCount(dbname, "*", BeginTime, EndTime);
                 int index = iCount / MaxCount;
                 if(index==0)
                 {

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Threading;
 using JYModel;
 
@@ -12,23 +12,23 @@ namespace JYDAL
         /// <summary>
         /// 设备缓存记录队列
         /// </summary>
-        static Queue<sys_EquipEventModel> EquipEventQueue = new Queue<sys_EquipEventModel>();
+        static ConcurrentQueue<sys_EquipEventModel> EquipEventQueue = new ConcurrentQueue<sys_EquipEventModel>();
 
         /// <summary>
         /// 设备历史记录队列
         /// </summary>
-        static Queue<sys_EquipHistoryModel> EquipHistoryQueue = new Queue<sys_EquipHistoryModel>();
+        static ConcurrentQueue<sys_EquipHistoryModel> EquipHistoryQueue = new ConcurrentQueue<sys_EquipHistoryModel>();
 
         /// <summary>
         /// 设备当前数据队列
         /// </summary>
-        static Queue<sys_EquipNowModel> EquipNowQueue = new Queue<sys_EquipNowModel>();
+        static ConcurrentQueue<sys_EquipNowModel> EquipNowQueue = new ConcurrentQueue<sys_EquipNowModel>();
 
 
         /// <summary>
         /// 事件队列
         /// </summary>
-        static Queue<sys_EventInfoModel> EventInfoQueue = new Queue<sys_EventInfoModel>();
+        static ConcurrentQueue<sys_EventInfoModel> EventInfoQueue = new ConcurrentQueue<sys_EventInfoModel>();
 
         /// <summary>
         /// 数据库同步线程 用来对数据库进行通讯
@@ -81,22 +81,22 @@ namespace JYDAL
             while (thread.IsAlive)
             {
                 Thread.Sleep(1);
-                while (EquipEventQueue.Count != 0)
+                while (EquipEventQueue.TryDequeue(out sys_EquipEventModel model))
                 {
-                    new sys_EquipEventServices().InsertDataExec(EquipEventQueue.Dequeue());
+                    new sys_EquipEventServices().InsertDataExec(model);
                 }
-                while (EquipHistoryQueue.Count != 0)
+                while (EquipHistoryQueue.TryDequeue(out sys_EquipHistoryModel model))
                 {
-                    new sys_EquipHistoryServices().InsertDataExec(EquipHistoryQueue.Dequeue());
+                    new sys_EquipHistoryServices().InsertDataExec(model);
                 }
 
-                while (EquipNowQueue.Count != 0)
+                while (EquipNowQueue.TryDequeue(out sys_EquipNowModel model))
                 {
-                    new sys_EquipNowServices().ReplaceDataExec(EquipNowQueue.Dequeue());
+                    new sys_EquipNowServices().ReplaceDataExec(model);
                 }
-                while (EventInfoQueue.Count != 0)
+                while (EventInfoQueue.TryDequeue(out sys_EventInfoModel model))
                 {
-                    new sys_EventInfoServices().InsertDataExec(EventInfoQueue.Dequeue());
+                    new sys_EventInfoServices().InsertDataExec(model);
                 }
             }
 

@@ -29,7 +29,7 @@ namespace JYDAL
                 };
                 using (CDBHelp hp = new CDBHelp())
                 {
-                    return hp.SelectDataTableExec("equip_history", "", "SN=@SN", sp);
+                    return hp.SelectDataTableExec("equip_history", "", "SN=@SN AND CreateDate BETWEEN @BeginTime AND @EndTime", sp);
                 }
             }
             catch
