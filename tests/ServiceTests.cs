@@ -57,7 +57,9 @@ namespace welnovan.Tests
         [Fact]
         public void RestEquipOprOneQueuesTheOperation()
         {
-            Assert.Equal("\"[unid][R1][ok]\"", Get("EquipOprOne?oprtype=OPENONE&unid=R1&io=2&time1=5"));
+            Assert.Equal("", Get("EquipOprOne?oprtype=OPENONE&unid=R1&io=2&time1=5&mima=wrong").Replace("null", ""));
+            Assert.Null(CEquipServer.GetOprParam("R1"));
+            Assert.Equal("\"[unid][R1][ok]\"", Get("EquipOprOne?oprtype=OPENONE&unid=R1&io=2&time1=5&mima=CHANGE_ME_PASSWORD"));
             COprParam code = CEquipServer.GetOprParam("R1");
             Assert.Equal("OPENONE", code.OprType);
             Assert.Equal(2, code.IO);
@@ -71,18 +73,26 @@ namespace welnovan.Tests
             Assert.Equal("[\"WCF1\"]", Get("AllEquipSNNow?mima=CHANGE_ME_PASSWORD"));
             Assert.Equal("", Get("AllEquipSNNow?mima=wrong").Replace("null", ""));
             Assert.Equal("", Get("AllEquipInfoNow?mima=wrong").Replace("null", ""));
+            Assert.Contains("\"SN\":\"WCF1\"", Get("EquipInfoNow?unid=WCF1&mima=CHANGE_ME_PASSWORD"));
+            Assert.Equal("", Get("EquipInfoNow?unid=WCF1&mima=wrong").Replace("null", ""));
         }
 
         [Fact]
         public void WcfCtrlServiceQueuesAndListsDevices()
         {
             JYWCFServer.IJYCtrlService ctrl = Channel<JYWCFServer.IJYCtrlService>("JYCtrlService");
-            Assert.Equal("[unid][W1][ok]", ctrl.EquipOprDO(new JYWCFServer.COprDOParam() { oprtype = "OPEN", unid = "W1", io = 4 }));
+            JYWCFServer.COprDOParam opr = new JYWCFServer.COprDOParam() { oprtype = "OPEN", unid = "W1", io = 4 };
+            Assert.Null(ctrl.EquipOprDO(opr, "wrong"));
+            Assert.Null(ctrl.EquipServerEvent("OPEN", "W1", 4, 0, 0, 0, "wrong"));
+            Assert.Null(CEquipServer.GetOprParam("W1"));
+            Assert.Equal("[unid][W1][ok]", ctrl.EquipOprDO(opr, "ACCESS_CODE_PLACEHOLDER"));
             Assert.Equal(4, CEquipServer.GetOprParam("W1").IO);
             Assert.Equal(7.5, ctrl.AllEquipInfoNow("ACCESS_CODE_PLACEHOLDER")[0].regai[2]);
             Assert.Equal(new List<string> { "WCF1" }, ctrl.AllEquipSNNow("ACCESS_CODE_PLACEHOLDER"));
             Assert.Null(ctrl.AllEquipSNNow("wrong"));
             Assert.Null(ctrl.AllEquipInfoNow("wrong"));
+            Assert.Equal("WCF1", ctrl.EquipInfoNow("WCF1", "ACCESS_CODE_PLACEHOLDER").SN);
+            Assert.Null(ctrl.EquipInfoNow("WCF1", "wrong"));
         }
 
         [Fact]
@@ -90,9 +100,12 @@ namespace welnovan.Tests
         {
             JYWCFServer.IJYDBService db = Channel<JYWCFServer.IJYDBService>("JYDBService");
             string inparam = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { new CDbInParam(System.Data.DbType.String, "WCFDB", "SN") });
-            Assert.Equal("1", db.DBExecuteNonQuery("INSERT INTO equip_event(SN) VALUES(@SN)", inparam));
-            Assert.Contains("\"SN\":\"WCFDB\"", db.DBExecuteDataTable("SELECT SN FROM equip_event WHERE SN=@SN", inparam));
-            Assert.Equal("WCF1", db.AllEquipInfoNow()[0].SN);
+            Assert.Null(db.DBExecuteNonQuery("INSERT INTO equip_event(SN) VALUES(@SN)", inparam, "wrong"));
+            Assert.Null(db.DBExecuteDataTable("SELECT SN FROM equip_event WHERE SN=@SN", inparam, "wrong"));
+            Assert.Null(db.AllEquipInfoNow("wrong"));
+            Assert.Equal("1", db.DBExecuteNonQuery("INSERT INTO equip_event(SN) VALUES(@SN)", inparam, "ACCESS_CODE_PLACEHOLDER"));
+            Assert.Contains("\"SN\":\"WCFDB\"", db.DBExecuteDataTable("SELECT SN FROM equip_event WHERE SN=@SN", inparam, "ACCESS_CODE_PLACEHOLDER"));
+            Assert.Equal("WCF1", db.AllEquipInfoNow("ACCESS_CODE_PLACEHOLDER")[0].SN);
         }
     }
 }

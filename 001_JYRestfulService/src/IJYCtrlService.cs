@@ -15,20 +15,20 @@ namespace JYRestfulService
 
         [OperationContract]
         [WebInvoke(Method = "GET", ResponseFormat = WebMessageFormat.Json
-            , UriTemplate = "EquipOprBasic?oprtype={oprtype}&unid={unid}&io={io}")]
-        string EquipOprBasic(string oprtype, string unid, int io);
+            , UriTemplate = "EquipOprBasic?oprtype={oprtype}&unid={unid}&io={io}&mima={mima}")]
+        string EquipOprBasic(string oprtype, string unid, int io, string mima);
 
-        // http://127.0.0.1:8080/JYCtrlService.svc/EquipOprOne?oprtype=DOONTime&unid={unid}&io=1&time1=5
+        // http://127.0.0.1:8080/JYCtrlService.svc/EquipOprOne?oprtype=DOONTime&unid={unid}&io=1&time1=5&mima={mima}
         // 主要是针对DOONTime的缺省情况
         [OperationContract]
         [WebInvoke(Method = "GET", ResponseFormat = WebMessageFormat.Json
-            , UriTemplate = "EquipOprOne?oprtype={oprtype}&unid={unid}&io={io}&time1={time1}")]
-        string EquipOprOne(string oprtype, string unid, int io, int time1);
+            , UriTemplate = "EquipOprOne?oprtype={oprtype}&unid={unid}&io={io}&time1={time1}&mima={mima}")]
+        string EquipOprOne(string oprtype, string unid, int io, int time1, string mima);
 
         [OperationContract]
         [WebInvoke(Method = "GET", ResponseFormat = WebMessageFormat.Json
-            , UriTemplate = "EquipServerMore?oprtype={oprtype}&unid={unid}&io={io}&cnt={cnt}&time1={time1}&time2={time2}")]
-        string EquipServerMore(string oprtype, string unid, int io, int cnt, int time1, int time2);
+            , UriTemplate = "EquipServerMore?oprtype={oprtype}&unid={unid}&io={io}&cnt={cnt}&time1={time1}&time2={time2}&mima={mima}")]
+        string EquipServerMore(string oprtype, string unid, int io, int cnt, int time1, int time2, string mima);
 
         // 查寻所有设备情况
         [OperationContract]

@@ -11,10 +11,10 @@ namespace JYWCFServer
         string DoWork();
 
         [OperationContract]
-        string EquipServerEvent(string oprtype,  string unid, int io, int cnt, int time1, int time2);
+        string EquipServerEvent(string oprtype,  string unid, int io, int cnt, int time1, int time2, string mima);
 
         [OperationContract]
-        string EquipOprDO(COprDOParam opr);
+        string EquipOprDO(COprDOParam opr, string mima);
 
         /// <summary>
         /// 返回当前通信单元信息

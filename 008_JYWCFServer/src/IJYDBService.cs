@@ -11,23 +11,23 @@ namespace JYWCFServer
         string DoWork();
 
         [OperationContract]
-        string DBExecuteDataSet(string sql, string inparam);
+        string DBExecuteDataSet(string sql, string inparam, string mima);
 
         [OperationContract]
-        string DBExecuteDataTable(string sql, string inparam);
+        string DBExecuteDataTable(string sql, string inparam, string mima);
 
         [OperationContract]
-        string DBExecuteNonQuery(string sql, string inparam);
+        string DBExecuteNonQuery(string sql, string inparam, string mima);
 
         [OperationContract]
-        string ExecuteScalar(string sql, string inparam);
+        string ExecuteScalar(string sql, string inparam, string mima);
 
         /// <summary>
         /// 返回当前通信单元信息
         /// </summary>
         /// <returns></returns>
         [OperationContract]
-        List<CEquipNowInfo> AllEquipInfoNow();
+        List<CEquipNowInfo> AllEquipInfoNow(string mima);
     }
 
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 
@@ -98,26 +99,43 @@ namespace JYWCFServer
 
     public class JYCtrlService : IJYCtrlService
     {
+        /// <summary>
+        /// 访问码是否正确，访问码取自程序App.config的appSettings，两个服务共用
+        /// </summary>
+        internal static bool CheckMima(string mima)
+        {
+            string setting = ConfigurationManager.AppSettings["JYWCFServer.mima"];
+            return setting != null && mima == setting;
+        }
+
         public string DoWork()
         {
             return "JYCtlServices" + System.DateTime.Now;
         }
 
-        public string EquipServerEvent(string oprtype, string unid, int io, int cnt, int time1, int time2)
+        public string EquipServerEvent(string oprtype, string unid, int io, int cnt, int time1, int time2, string mima)
         {
+            if (!CheckMima(mima))
+            {
+                return null;
+            }
             EquipServer.CEquipServer.AddOprParam(oprtype, unid, io, cnt, time1, time2);
             return string.Format("[unid][{0}][ok]", unid);
         }
 
-        public string EquipOprDO(COprDOParam opr)
+        public string EquipOprDO(COprDOParam opr, string mima)
         {
+            if (!CheckMima(mima))
+            {
+                return null;
+            }
             EquipServer.CEquipServer.AddOprParam(opr.oprtype, opr.unid, opr.io, opr.cnt, opr.time1, opr.time2);
             return string.Format("[unid][{0}][ok]", opr.unid);
         }
 
         public List<CEquipNowInfo> AllEquipInfoNow(string mima)
         {
-            if (mima == "ACCESS_CODE_PLACEHOLDER")
+            if (CheckMima(mima))
             {
                 List<CEquipNowInfo> list = new List<CEquipNowInfo>();
                 foreach (string key in EquipServer.CEquipServer.m_EquipInfo.Keys)
@@ -142,7 +160,7 @@ namespace JYWCFServer
 
         public List<string> AllEquipSNNow(string mima)
         {
-            if (mima != "ACCESS_CODE_PLACEHOLDER")
+            if (!CheckMima(mima))
             {
                 return null;
             }
@@ -157,6 +175,10 @@ namespace JYWCFServer
 
         public CEquipNowInfo EquipInfoNow(string unid, string mima)
         {
+            if (!CheckMima(mima))
+            {
+                return null;
+            }
             CEquipNowInfo cent = new CEquipNowInfo();
 
             if (EquipServer.CEquipServer.m_EquipInfo.ContainsKey(unid))

@@ -14,28 +14,48 @@ namespace JYWCFServer
             return "JYDBService" + System.DateTime.Now;
         }
 
-        public string DBExecuteDataSet(string sql, string inparam)
+        public string DBExecuteDataSet(string sql, string inparam, string mima)
         {
+            if (!JYCtrlService.CheckMima(mima))
+            {
+                return null;
+            }
             return CDBExcJson.ExecuteDataSet(sql, inparam);
         }
 
-        public string DBExecuteDataTable(string sql, string inparam)
+        public string DBExecuteDataTable(string sql, string inparam, string mima)
         {
+            if (!JYCtrlService.CheckMima(mima))
+            {
+                return null;
+            }
             return CDBExcJson.ExecuteDataTable(sql, inparam);
         }
 
-        public string DBExecuteNonQuery(string sql, string inparam)
+        public string DBExecuteNonQuery(string sql, string inparam, string mima)
         {
+            if (!JYCtrlService.CheckMima(mima))
+            {
+                return null;
+            }
             return CDBExcJson.ExecuteNonQuery(sql, inparam);
         }
 
-        public string ExecuteScalar(string sql, string inparam)
+        public string ExecuteScalar(string sql, string inparam, string mima)
         {
+            if (!JYCtrlService.CheckMima(mima))
+            {
+                return null;
+            }
             return CDBExcJson.ExecuteScalar(sql, inparam);
         }
 
-        public List<CEquipNowInfo> AllEquipInfoNow()
+        public List<CEquipNowInfo> AllEquipInfoNow(string mima)
         {
+            if (!JYCtrlService.CheckMima(mima))
+            {
+                return null;
+            }
             List<CEquipNowInfo> list = new List<CEquipNowInfo>();
             foreach (string key in EquipServer.CEquipServer.m_EquipInfo.Keys)
             {
