@@ -34,6 +34,8 @@ namespace welnovan.Tests
             Assert.Equal("3", cfg.getParam("A"));
             Assert.Equal("2", cfg.getParam("B"));
             Assert.Null(cfg.getParam("C"));
+            cfg.setParam("not a name", "4");
+            Assert.Equal("3", cfg.getParam("A"));
             Assert.Empty(new CXMLConfig(name, "Other").getParams());
         }
 

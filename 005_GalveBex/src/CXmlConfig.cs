@@ -182,11 +182,12 @@ namespace GalveBex
         //3、[设置时]已知二值表数据，写入到XML文件，并更改相应的节点数据
         //设置系统参数
         //xx-Sys节点合法情况下，保存系统参数表
-        //出错时删除文件
+        //文件无法解析时删除文件
         //配置文件数据二值表
         public static void setParam(string filename, string xmlnodename, Dictionary<string, string> dicparam)
         {
             string xmlPath = AppDomain.CurrentDomain.BaseDirectory + filename;
+            bool loaded = false;
 
             try
             {
@@ -229,6 +230,7 @@ namespace GalveBex
 
                 //加载文件
                 xmldoc.Load(xmlPath);
+                loaded = true;
                 //遍历JYParam节点
                 XmlNode jynode = xmldoc.DocumentElement;
                 bool haveAdd = false;
@@ -284,11 +286,14 @@ namespace GalveBex
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any failure while loading, building or saving deletes the file. The next read
-                // then finds no file and returns an empty table.
-                File.Delete(xmlPath);
+                // Only a file that does not parse is deleted; the next read then finds no file and
+                // returns an empty table. A failure while building or saving leaves the file as it was.
+                if (!loaded && ex is XmlException)
+                {
+                    File.Delete(xmlPath);
+                }
             }
 
         }
