@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using System.Windows.Forms;
 using EquipServer;
 using JYAppConfig;
@@ -13,6 +15,32 @@ namespace welnovan.Tests
         static T Find<T>(Form frm, string name) where T : Control
         {
             return (T)frm.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// Runs the click and closes the "Error" message box that it shows; false when none showed.
+        /// </summary>
+        static bool ClickPastError(Action click)
+        {
+            bool shown = false;
+            Timer timer = new Timer() { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form frm in Application.OpenForms)
+                {
+                    if (frm.Text == "Error")
+                    {
+                        shown = true;
+                        timer.Stop();
+                        frm.Close();
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            click();
+            timer.Dispose();
+            return shown;
         }
 
         static void SelectDevice(int regdo)
@@ -89,6 +117,38 @@ namespace welnovan.Tests
                 Find<ComboBox>(frm, "cbxDbProviderType").SelectedIndex = (int)DbProviderType.PostgreSql;
                 Assert.Equal(DbProviderInfo.dbDefaultConnStr[7], Find<TextBox>(frm, "txtDbConnStr").Text);
                 Assert.Equal(DbProviderInfo.dbRemark[7], Find<RichTextBox>(frm, "txtRemark").Text);
+                Find<ComboBox>(frm, "cbxDbProviderType").SelectedIndex = (int)DbProviderType.SqlServerCe;
+                Assert.Equal(DbProviderInfo.dbDefaultConnStr[10], Find<TextBox>(frm, "txtDbConnStr").Text);
+            }
+        }
+
+        [Fact]
+        public void FrmDbConfigSaveWithAnEmptyNumberChangesNothing()
+        {
+            int port = CSysConfig.ServerPort;
+            using (FrmDbConfig frm = new FrmDbConfig())
+            {
+                frm.Show();
+                Find<TextBox>(frm, "txtServerPort0").Text = "61234";
+                Find<TextBox>(frm, "txtCycleTime").Text = "";
+                Assert.True(ClickPastError(Find<Button>(frm, "btnSave").PerformClick));
+                Assert.Equal(port, CSysConfig.ServerPort);
+            }
+        }
+
+        [Fact]
+        public void FrmMainStartWithABadPortStaysStopped()
+        {
+            // Not shown, so its Shown handler starts no servers; a hidden button's PerformClick does
+            // nothing, so the click is raised as the button raises it.
+            using (FrmMain frm = new FrmMain())
+            {
+                Button start = Find<Button>(frm, "btnStart");
+                start.Text = "启动服务";
+                Find<TextBox>(frm, "txtServerPort").Text = "abc";
+                MethodInfo onClick = typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(ClickPastError(() => onClick.Invoke(start, new object[] { EventArgs.Empty })));
+                Assert.Equal("启动服务", start.Text);
             }
         }
     }

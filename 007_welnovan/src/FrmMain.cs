@@ -145,12 +145,22 @@ namespace welnovan
             // because the TCP server is already started in Shown.
             if (btnStart.Text == "启动服务")
             {
+                try
+                {
+                    // The port is saved to system params only when the server is started from this
+                    // button.
+                    CSysConfig.ServerPort = Convert.ToInt32(txtServerPort.Text);
+                    CSocketServer.InitEvent();
+                }
+                catch (System.Exception ex)
+                {
+                    // A port that is not a number, out of range or in use starts nothing, and the
+                    // button stays "启动服务".
+                    MessageBox.Show(ex.Message, "Error");
+                    return;
+                }
                 btnStart.Text = "停止服务";
                 txtServerPort.ReadOnly = true;
-                // The port is saved to system params only when the server is started from this
-                // button.
-                CSysConfig.ServerPort = Convert.ToInt32(txtServerPort.Text);
-                CSocketServer.InitEvent();
                 CSystemParam.Config_SystemParam_Write();
             }
             else

@@ -46,17 +46,29 @@ namespace welnovan.View
 
         private void btnSave_Click(object sender, EventArgs e)
         {
-            CSysConfig.DbProvider = cbxDbProviderType.SelectedIndex;
-            CSysConfig.DbConnStr = txtDbConnStr.Text;
-            // Convert.ToInt32 throws on empty or non-numeric text. When that happens, the
-            // CSysConfig fields assigned before it stay changed, and nothing is written.
-            CSysConfig.ServerPort = Convert.ToInt32(txtServerPort0.Text);
-            CSysConfig.CycleTime = Convert.ToInt32(txtCycleTime.Text);
-            CSysConfig.ConnectMax = Convert.ToInt32(txtConnMax.Text);
-            CSysConfig.StackMax = Convert.ToInt32(txtStackByte.Text);
-            CSysConfig.OffLineTime = Convert.ToInt32(txtOffLineTime.Text);
-            // Writes the configuration only after all seven fields have been set.
-            CSystemParam.Config_SystemParam_Write();
+            try
+            {
+                // Convert.ToInt32 throws on empty or non-numeric text. All five are converted
+                // before any CSysConfig field is set, so then nothing changes and nothing is written.
+                int port = Convert.ToInt32(txtServerPort0.Text);
+                int cycletime = Convert.ToInt32(txtCycleTime.Text);
+                int connectmax = Convert.ToInt32(txtConnMax.Text);
+                int stackmax = Convert.ToInt32(txtStackByte.Text);
+                int offlinetime = Convert.ToInt32(txtOffLineTime.Text);
+                CSysConfig.DbProvider = cbxDbProviderType.SelectedIndex;
+                CSysConfig.DbConnStr = txtDbConnStr.Text;
+                CSysConfig.ServerPort = port;
+                CSysConfig.CycleTime = cycletime;
+                CSysConfig.ConnectMax = connectmax;
+                CSysConfig.StackMax = stackmax;
+                CSysConfig.OffLineTime = offlinetime;
+                // Writes the configuration only after all seven fields have been set.
+                CSystemParam.Config_SystemParam_Write();
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(exception.Message, "Error");
+            }
         }
 
         private void btnTest_Click(object sender, EventArgs e)
@@ -65,8 +77,10 @@ namespace welnovan.View
             {
                 // The cast goes through byte, so an index of -1 becomes 255 before it is converted
                 // to DbProviderType.
-                DbConnection connection = DbUtility.CreateConnection(this.txtDbConnStr.Text,(DbProviderType) ((byte) this.cbxDbProviderType.SelectedIndex));
-                connection.Open();
+                using (DbConnection connection = DbUtility.CreateConnection(this.txtDbConnStr.Text,(DbProviderType) ((byte) this.cbxDbProviderType.SelectedIndex)))
+                {
+                    connection.Open();
+                }
                 MessageBox.Show("连接成功");
             }
             catch (Exception exception)
@@ -115,7 +129,7 @@ namespace welnovan.View
 
         /// <summary>
         /// Maps a provider index to its default connection text and description. Any index below 0
-        /// or at 10 and above falls back to 0. This includes -1, which is what the combo box
+        /// or past the last provider falls back to 0. This includes -1, which is what the combo box
         /// reports when nothing is selected.
         /// </summary>
         private void GetDefaultSet(int SelDbType)
@@ -124,7 +138,7 @@ namespace welnovan.View
             {
                 SelDbType = 0;
             }
-            if (SelDbType >= 10)
+            if (SelDbType >= DbProviderInfo.dbDefaultConnStr.Length)
             {
                 SelDbType = 0;
             }
