@@ -150,6 +150,10 @@ namespace welnovan.Tests
             CEquipServer.AddOprParam("AOPEN", "DO1", 0, 0, 0, 0);
             WaitFor("DO1", m => m.regdo[0] == 0xFF);
             Assert.Equal(0xFFu, device.DO);
+            CEquipServer.AddOprParam("CLOSE", "DO1", 2, 0, 0, 0);
+            WaitFor("DO1", m => m.regdo[0] == 0xFD);
+            CEquipServer.AddOprParam("ADIR", "DO1", 0, 0, 0, 0);
+            WaitFor("DO1", m => m.regdo[0] == 0x02);
         }
 
         [Fact]

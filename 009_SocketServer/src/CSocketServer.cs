@@ -24,7 +24,14 @@ namespace SocketServer
 
                 for (int i = 0; i < target.Length; i++)
                 {
-                    target[i].DisConnect();
+                    // One client's failure must not keep the rest connected.
+                    try
+                    {
+                        target[i].DisConnect();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
             catch (Exception)

@@ -43,9 +43,8 @@ namespace JYCommon
         public static int CBasicprotocol(byte[] src)
         {
             if (src == null) return -1;    //无效数据
-            // src[0] is read before the length check, so an empty array throws here instead of
-            // returning -3.
-            if (src[0] != 1) return -2; //首个字节无效
+            // An empty array skips the first-byte check and returns -3 below.
+            if (src.Length > 0 && src[0] != 1) return -2; //首个字节无效
             if (src.Length < 5) return -3; //所需长度不能小于5
             int index = src[1];
             index <<= 8;
