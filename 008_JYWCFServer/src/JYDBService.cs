@@ -52,23 +52,8 @@ namespace JYWCFServer
 
         public List<CEquipNowInfo> AllEquipInfoNow(string mima)
         {
-            if (!JYCtrlService.CheckMima(mima))
-            {
-                return null;
-            }
-            List<CEquipNowInfo> list = new List<CEquipNowInfo>();
-            foreach (string key in EquipServer.CEquipServer.m_EquipInfo.Keys)
-            {
-                try
-                {
-                    CEquipNowInfo cent = new CEquipNowInfo();
-                    cent.Copy(EquipServer.CEquipServer.m_EquipInfo[key].m_equipnowmodel);
-                    list.Add(cent);
-                }
-                catch (Exception)
-                { }
-            }
-            return list;
+            // 与控制服务同一访问码、同一列表
+            return new JYCtrlService().AllEquipInfoNow(mima);
         }
     }
 }
