@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 python3 -m http.server 8090 --bind 127.0.0.1 --directory stubs/update >/dev/null 2>&1 &
 web=$!
 trap 'kill $web' EXIT
-cd 007_welnovan/bin/Debug/net48
+cd welnovan/bin/Debug/net48
 export MONO_IOMAP=all
 if [ -z "${DISPLAY:-}" ]; then
     xvfb-run -a mono welnovan.exe
