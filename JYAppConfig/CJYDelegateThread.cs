@@ -13,7 +13,7 @@ namespace JYAppConfig
         /// These fields are null until a handler is assigned, so check them before invoking.
         /// </summary>
         public static EquipTreeDelegate EquipTreeThread;
-        public static EquipDODelegate EquipInfoThread;      
+        public static EquipInfoDelegate EquipInfoThread;
         public static EquipDODelegate EquipDOThread;
         public static EquipDIDelegate EquipDIThread;
         public static EquipAIDelegate EquipAIThread;
