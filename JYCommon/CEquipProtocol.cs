@@ -22,16 +22,16 @@ namespace JYCommon
             buffer[index++] = code;
             if (src != null)
             {
-                foreach (byte num4 in src)
+                foreach (byte b in src)
                 {
-                    buffer[index++] = num4;
+                    buffer[index++] = b;
                 }
             }
             // The CRC covers everything from the 0x01 start byte through the payload, but not the
             // CRC itself or the trailing 0x02.
-            ushort num5 = CMBRTU.CalculateCrc(buffer, index);
-            buffer[index++] = (byte)num5;
-            buffer[index++] = (byte)(num5 >> 8);
+            ushort crc = CMBRTU.CalculateCrc(buffer, index);
+            buffer[index++] = (byte)crc;
+            buffer[index++] = (byte)(crc >> 8);
             buffer[index++] = 2;
             return buffer;
         }

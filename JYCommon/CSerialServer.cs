@@ -153,9 +153,9 @@ namespace JYCommon
                 {
                     // Reads only what is buffered right now, and the loop repeats while more bytes
                     // arrive during processing.
-                    int num = Comm.BytesToRead;
-                    byte[] buffer = new byte[num];
-                    int readnum = Comm.Read(buffer, 0, num);
+                    int count = Comm.BytesToRead;
+                    byte[] buffer = new byte[count];
+                    int readnum = Comm.Read(buffer, 0, count);
                     if (CJYDelegateThread.SerialRcvThread != null)
                     {
                         CJYDelegateThread.SerialRcvThread(buffer, readnum);

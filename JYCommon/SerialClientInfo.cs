@@ -58,7 +58,7 @@ namespace JYCommon
 
                 try
                 {
-                    dealrcv(databuff, plen);
+                    dealFrame(databuff, plen);
                 }
                 catch (Exception)
                 {
@@ -72,7 +72,7 @@ namespace JYCommon
             }
         }
 
-        public void dealrcv(byte[] src, int count)
+        public void dealFrame(byte[] src, int count)
         {
             byte[] databuffr = new byte[count];
             Array.Copy(src, 0, databuffr, 0, count);
