@@ -78,8 +78,8 @@ namespace JYDAL
                 CDbInParam[] ip = Newtonsoft.Json.JsonConvert.DeserializeObject<CDbInParam[]>(inparam);
                 using (CDBHelp hp = new CDBHelp())
                 {
-                    DataTable ds = hp.ExecuteDataTable(sql, ip);
-                    return Newtonsoft.Json.JsonConvert.SerializeObject(ds);
+                    DataTable dt = hp.ExecuteDataTable(sql, ip);
+                    return Newtonsoft.Json.JsonConvert.SerializeObject(dt);
                 }
             }
             catch
@@ -127,8 +127,8 @@ namespace JYDAL
                 CDbInParam[] ip = Newtonsoft.Json.JsonConvert.DeserializeObject<CDbInParam[]>(inparam);
                 using (CDBHelp hp = new CDBHelp())
                 {
-                    object count = hp.ExecuteScalar(sql, ip);
-                    return Newtonsoft.Json.JsonConvert.SerializeObject(count);
+                    object scalar = hp.ExecuteScalar(sql, ip);
+                    return Newtonsoft.Json.JsonConvert.SerializeObject(scalar);
                 }
             }
             catch
