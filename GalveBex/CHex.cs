@@ -167,13 +167,13 @@ namespace GalveBex
 
                 if (isHex == true)
                 {
-                    StringBuilder a = new StringBuilder();
+                    StringBuilder sb = new StringBuilder();
 
                     for (int i = 0x00; i < count; i++)
                     {    
-                        a.Append(string.Format("{0:X2} ", info [index + i]));
+                        sb.Append(string.Format("{0:X2} ", info [index + i]));
                     }//for
-                    return a.ToString();
+                    return sb.ToString();
                 }
 
                 // Only the text before the first NUL is returned, so zero-padded fields come back

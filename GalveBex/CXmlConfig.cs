@@ -127,20 +127,18 @@ namespace GalveBex
                 xmldoc.Load(xmlPath);
                 //遍历JYParam节点
                 XmlNode root = xmldoc.DocumentElement;
-                XmlNode nodeParam;
                 // Only a root named JYParam is read. Any other root gives an empty table.
                 if (root.Name.Trim().Equals("JYParam"))//找到根节点
                 {
                     //遍历所有子节点
                     foreach (XmlNode xmlnode in root.ChildNodes)//找到包含xmlnodename节点
                     {
-                        nodeParam = xmlnode;//第n结点
                         // Every child with the matching name is merged. If a key repeats, the
                         // later node's text wins.
-                        if (nodeParam.Name == xmlnodename)//找到第n个节点
+                        if (xmlnode.Name == xmlnodename)//找到第n个节点
                         {
                             //遍历节点中的参数
-                            foreach (XmlNode node in nodeParam.ChildNodes)
+                            foreach (XmlNode node in xmlnode.ChildNodes)
                             {
                                 //子节点名称作为key，子节点内容作为value
                                 sysconfig[node.Name] = node.InnerText;
@@ -282,7 +280,6 @@ namespace GalveBex
 
                 //保存文件
                 xmldoc.Save(xmlPath);
-                xmldoc = null;
 
 
             }
