@@ -36,9 +36,9 @@ namespace JYModel
             hearttime = CHex.bytetou16(info, index + 10);
             // The top bit of the lead byte is the format flag, and the low 5 bits hold the length,
             // so at most 31 bytes are read.
-            registerinfotype = ((info[index + 20] & 0x80) == 0x80) ? true : false;
+            registerinfotype = (info[index + 20] & 0x80) == 0x80;
             registerinfo = CHex.HextoString(info, index + 21, info[index + 20] & 0x1f, registerinfotype);
-            heartinfotype = ((info[index + 60] & 0x80) == 0x80) ? true : false;
+            heartinfotype = (info[index + 60] & 0x80) == 0x80;
             heartinfo = CHex.HextoString(info, index + 61, info[index + 60] & 0x1f, heartinfotype);
             apnmode = CHex.bytetou16(info, index + 100);
             // Bytes 148-149 are not read. ToByte writes them as zeros.

@@ -41,25 +41,25 @@ namespace JYModel
             {
                 return 0;
             }
-            int num = 0;
-            BasicConfig.Update(info, index+ num);
-            num = 100;
-            BasicNetConfig.Update(info, index  + num);
-            num = 250;
+            int offset = 0;
+            BasicConfig.Update(info, index+ offset);
+            offset = 100;
+            BasicNetConfig.Update(info, index  + offset);
+            offset = 250;
             for (int i = 0; i < 5; i++)
             {
                 // Slots are 8 bytes apart but only 6 are used, e.g. port 4 covers 282-287.
-                SerialConfig[i].Update(info, index + num);
-                num += 8;
+                SerialConfig[i].Update(info, index + offset);
+                offset += 8;
             }
-            num = 300;
+            offset = 300;
             for (int i = 0; i < 6; i++)
             {
-                SocketModel[i].Update(info, index + num);
-                num += 50;
+                SocketModel[i].Update(info, index + offset);
+                offset += 50;
             }
-            // After the loop num is 300 + 6*50 = 600, the full image length.
-            return num;
+            // After the loop offset is 300 + 6*50 = 600, the full image length.
+            return offset;
         }
         public byte[] ToByte()
         {

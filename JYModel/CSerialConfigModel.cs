@@ -9,7 +9,7 @@ namespace JYModel
     {
         public byte baudrate;
         public byte parity;
-        public byte datebits;
+        public byte databits;
         public byte stopbit;
         /// <summary>
         /// Defaults to 255. Update overwrites it with whatever the block holds.
@@ -31,7 +31,7 @@ namespace JYModel
             }
             baudrate = info[index];
             parity = info[index + 1];
-            datebits = info[index + 2];
+            databits = info[index + 2];
             stopbit = info[index + 3];
             netchannel = info[index + 4];
             serialchannel = info[index + 5];
@@ -41,7 +41,7 @@ namespace JYModel
         public byte[] ToByte()
         {
             // The byte order must match the offsets in Update.
-            List<byte> list = new List<byte>() { baudrate, parity, datebits, stopbit,netchannel, serialchannel };
+            List<byte> list = new List<byte>() { baudrate, parity, databits, stopbit,netchannel, serialchannel };
             return list.ToArray();
         }
     }
