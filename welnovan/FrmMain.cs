@@ -97,7 +97,7 @@ namespace welnovan
             }
             // Viewer processes launched from the log button are killed on exit. Ones that already
             // exited throw, and those exceptions are ignored.
-            foreach (Process p in listProgress)
+            foreach (Process p in listProcess)
             {
                 try
                 {
@@ -131,7 +131,7 @@ namespace welnovan
                 p.StartInfo.CreateNoWindow = true;
                 p.Start();
                 // Kept so the process can be killed when the main form closes.
-                listProgress.Add(p);
+                listProcess.Add(p);
             }
             catch (System.Exception ex)
             {
@@ -271,7 +271,7 @@ namespace welnovan
         Frm888 frm888 = new Frm888();
         Frm1616 frm1616 = new Frm1616();
         Frm816 frm816 = new Frm816();
-        List<Process> listProgress = new List<Process>();        
+        List<Process> listProcess = new List<Process>();        
         List<ServiceHost> host = new List<ServiceHost>();
         List<WebServiceHost> webhost = new List<WebServiceHost>();
         //WCF
@@ -360,20 +360,20 @@ namespace welnovan
         {
             try
             {
-                TreeNode node = new TreeNode();
-                node.Text = "设备";
-                TreeNode node1 = new TreeNode();
-                node1.Text = "未知设备";
+                TreeNode nodeEquip = new TreeNode();
+                nodeEquip.Text = "设备";
+                TreeNode nodeUnknown = new TreeNode();
+                nodeUnknown.Text = "未知设备";
                 treeMain.Nodes.Clear();
-                treeMain.Nodes.Add(node);
-                treeMain.Nodes.Add(node1);
+                treeMain.Nodes.Add(nodeEquip);
+                treeMain.Nodes.Add(nodeUnknown);
                 foreach (string tag in CEquipServer.m_EquipInfo.Keys)
                 {
                     TreeNode child = new TreeNode();
                     child.Text = tag;
                     child.ToolTipText = child.Text;
                     child.Tag = child.Text;
-                    node.Nodes.Add(child);
+                    nodeEquip.Nodes.Add(child);
                 }
                 AsyncSocketUserToken[] list = null;
                 AsyncSocketServer.AsyncSocketUserTokenList.CopyList(ref list);
@@ -388,7 +388,7 @@ namespace welnovan
                         child.Text = list[i].ConnectSocket.RemoteEndPoint.ToString();
                         child.ToolTipText = string.Format("连接时刻:{0}", list[i].ConnectTime.ToString());
                         child.Tag = child.Text;
-                        node1.Nodes.Add(child);
+                        nodeUnknown.Nodes.Add(child);
                     }
                     else
                     {
@@ -397,7 +397,7 @@ namespace welnovan
                             child.Text = list[i].ConnectSocket.RemoteEndPoint.ToString();
                             child.ToolTipText = string.Format("连接时刻:{0}", list[i].ConnectTime.ToString());
                             child.Tag = child.Text;
-                            node1.Nodes.Add(child);
+                            nodeUnknown.Nodes.Add(child);
                         }
                     }
                 }
@@ -435,9 +435,9 @@ namespace welnovan
                 XmlNode appNode = xmlDoc.DocumentElement;
                 if (appNode.Name.Trim().Equals("App"))
                 {
-                    string Product = Convert.ToString(appNode.Attributes["Product"].Value);
-                    string Ver = Convert.ToString(appNode.Attributes["Ver"].Value);
-                    string html = Convert.ToString(appNode.Attributes["html"].Value);
+                    string Product = appNode.Attributes["Product"].Value;
+                    string Ver = appNode.Attributes["Ver"].Value;
+                    string html = appNode.Attributes["html"].Value;
                     // Values are taken only when the file's Product matches this product;
                     // otherwise the update fields stay unset.
                     if (Product == CHelp.ProductName)

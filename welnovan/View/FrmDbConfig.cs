@@ -75,9 +75,8 @@ namespace welnovan.View
         {
             try
             {
-                // The cast goes through byte, so an index of -1 becomes 255 before it is converted
-                // to DbProviderType.
-                using (DbConnection connection = DbUtility.CreateConnection(this.txtDbConnStr.Text,(DbProviderType) ((byte) this.cbxDbProviderType.SelectedIndex)))
+                // DbProviderType is a byte enum, so an index of -1 becomes 255.
+                using (DbConnection connection = DbUtility.CreateConnection(this.txtDbConnStr.Text,(DbProviderType)this.cbxDbProviderType.SelectedIndex))
                 {
                     connection.Open();
                 }

@@ -42,8 +42,8 @@ namespace welnovan.View
             // Convert.ToUInt16 throws on non-numeric, negative or over-65535 text, so the command
             // is never queued; labels give the interval in 0.1 s units (300 = 30 s), 0 meaning no
             // auto-send.
-            int aivariable = System.Convert.ToUInt16(this.txtai.Text.ToString());
-            int periodtime = System.Convert.ToUInt16(this.txtInverseTime.Text.ToString()); 
+            int aivariable = System.Convert.ToUInt16(this.txtai.Text);
+            int periodtime = System.Convert.ToUInt16(this.txtInverseTime.Text); 
             EquipServer.CEquipServer.AddOprParam("AutoSend", JYAppConfig.CAppInfo.SelEquip, 0, aivariable, periodtime, prtCfg);
         }
         #endregion
