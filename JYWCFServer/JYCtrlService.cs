@@ -142,9 +142,9 @@ namespace JYWCFServer
                 {
                     try
                     {
-                        CEquipNowInfo cent = new CEquipNowInfo();
-                        cent.Copy(EquipServer.CEquipServer.m_EquipInfo[key].m_equipnowmodel);
-                        list.Add(cent);
+                        CEquipNowInfo info = new CEquipNowInfo();
+                        info.Copy(EquipServer.CEquipServer.m_EquipInfo[key].m_equipnowmodel);
+                        list.Add(info);
                     }
                     catch (Exception)
                     { }
@@ -179,14 +179,14 @@ namespace JYWCFServer
             {
                 return null;
             }
-            CEquipNowInfo cent = new CEquipNowInfo();
+            CEquipNowInfo info = new CEquipNowInfo();
 
             if (EquipServer.CEquipServer.m_EquipInfo.ContainsKey(unid))
             {
-                cent.Copy(EquipServer.CEquipServer.m_EquipInfo[unid].m_equipnowmodel);
+                info.Copy(EquipServer.CEquipServer.m_EquipInfo[unid].m_equipnowmodel);
             }
 
-            return cent;
+            return info;
         }
     }
 }
