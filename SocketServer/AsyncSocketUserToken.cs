@@ -5,7 +5,6 @@ using GalveBex;
 using JYModel;
 using System.Text;
 using JYModbus;
-using CMethord = JYModbus.CMethord;
 
 namespace SocketServer
 {
@@ -404,7 +403,7 @@ namespace SocketServer
                         }
                         else
                         {
-                            m_EquipNowModel.regdo[mreg.regstart / 8] &= (byte)~(((byte)(1 << ((mreg.regstart & 0x7)))));
+                            m_EquipNowModel.regdo[mreg.regstart / 8] &= (byte)~(1 << ((mreg.regstart & 0x7)));
                         }
                     }
                     m_EquipNowModel.mbInfo = mreg.strinfo;
@@ -753,7 +752,7 @@ namespace SocketServer
 
         public AsyncSocketUserTokenList()
         {
-            m_list = new List<AsyncSocketUserToken>(); ;
+            m_list = new List<AsyncSocketUserToken>();
         }
         public void Add(AsyncSocketUserToken userToken)
         {
