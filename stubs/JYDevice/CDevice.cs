@@ -138,7 +138,7 @@ namespace JYDevice
             return crc;
         }
 
-        private static void Word(List<ushort> regs, long value)
+        private static void Word32(List<ushort> regs, long value)
         {
             regs.Add((ushort)(value >> 16));
             regs.Add((ushort)value);
@@ -174,7 +174,7 @@ namespace JYDevice
                 }
                 long value = AIMode == 1 ? (long)AI[i] : BitConverter.ToInt32(BitConverter.GetBytes((float)AI[i]), 0);
                 int at = regs.Count;
-                Word(regs, value);
+                Word32(regs, value);
                 if (Inverse)
                 {
                     ushort high = regs[at];
