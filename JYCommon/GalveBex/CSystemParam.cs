@@ -22,8 +22,8 @@ namespace GalveBex
         {
             try
             {
-                string str = AppDomain.CurrentDomain.BaseDirectory + "Config\\JY_SystemParam.xml";
-                if (!System.IO.File.Exists(str))
+                string xmlPath = AppDomain.CurrentDomain.BaseDirectory + "Config\\JY_SystemParam.xml";
+                if (!System.IO.File.Exists(xmlPath))
                 {
                     return;
                 }
@@ -31,7 +31,7 @@ namespace GalveBex
                 // With no resolver set, the document never fetches external DTDs or entities while
                 // it loads.
                 document.XmlResolver = null;
-                document.Load(str);
+                document.Load(xmlPath);
                 XmlNode documentElement = document.DocumentElement;
                 documentElement.Name.Trim().Equals("SystemParam");
                 DefaultSet();
@@ -50,13 +50,13 @@ namespace GalveBex
         {
             try
             {
-                string str = AppDomain.CurrentDomain.BaseDirectory + "Config\\JY_SystemParam.xml";
+                string xmlPath = AppDomain.CurrentDomain.BaseDirectory + "Config\\JY_SystemParam.xml";
                 XmlDocument document = new XmlDocument();
-                XmlDeclaration newChild = document.CreateXmlDeclaration("1.0", "GBK", null);
-                document.AppendChild(newChild);
+                XmlDeclaration xmldecl = document.CreateXmlDeclaration("1.0", "GBK", null);
+                document.AppendChild(xmldecl);
                 XmlElement element = document.CreateElement("", "SystemParam", "");
                 document.AppendChild(element);
-                document.Save(str);
+                document.Save(xmlPath);
             }
             catch (Exception)
             {
