@@ -17,17 +17,17 @@ namespace SocketServer
         {
             try
             {
-                AsyncSocketUserToken[] target = null;
+                AsyncSocketUserToken[] list = null;
                 // Works on a snapshot copy so disconnecting clients does not change the collection
                 // being iterated.
-                AsyncSocketServer.AsyncSocketUserTokenList.CopyList(ref target);
+                AsyncSocketServer.AsyncSocketUserTokenList.CopyList(ref list);
 
-                for (int i = 0; i < target.Length; i++)
+                for (int i = 0; i < list.Length; i++)
                 {
                     // One client's failure must not keep the rest connected.
                     try
                     {
-                        target[i].DisConnect();
+                        list[i].DisConnect();
                     }
                     catch (Exception)
                     {
@@ -79,9 +79,9 @@ namespace SocketServer
             // clients added or removed meanwhile are picked up.
             while (m_txthread.IsAlive)
             {
-                AsyncSocketUserToken[] target = null;
-                AsyncSocketServer.AsyncSocketUserTokenList.CopyList(ref target);
-                for (int i = 0; i < target.Length; i++)
+                AsyncSocketUserToken[] list = null;
+                AsyncSocketServer.AsyncSocketUserTokenList.CopyList(ref list);
+                for (int i = 0; i < list.Length; i++)
                 {
                     if (!m_txthread.IsAlive)
                     {
@@ -90,7 +90,7 @@ namespace SocketServer
                     // One client's send failure must not stop the loop for the rest.
                     try
                     {
-                        target[i].DealSnd();
+                        list[i].DealSnd();
                     }
                     catch (Exception)
                     {
@@ -105,9 +105,9 @@ namespace SocketServer
         {
             while (m_rxthread.IsAlive)
             {
-                AsyncSocketUserToken[] target = null;
-                AsyncSocketServer.AsyncSocketUserTokenList.CopyList(ref target);
-                for (int i = 0; i < target.Length; i++)
+                AsyncSocketUserToken[] list = null;
+                AsyncSocketServer.AsyncSocketUserTokenList.CopyList(ref list);
+                for (int i = 0; i < list.Length; i++)
                 {
                     // Tests the send thread, not this one, so receiving stops once sending has
                     // stopped.
@@ -117,7 +117,7 @@ namespace SocketServer
                     }
                     try
                     {
-                        target[i].DealRcv();
+                        list[i].DealRcv();
                     }
                     catch (Exception)
                     {
