@@ -700,7 +700,6 @@ namespace SocketServer
                     return new CModbusReg(addr, CModbusCode.CMBC_WRITE_MULTI_DO_Regs, 0, m_EquipUNIDModel.donum, buffer);
 
                 case "CLOSEONE":
-                    code = new ushort[2];
                     code[0] = 4;
                     code[1] = (ushort)time1;
                     pvbyte = new byte[4];
@@ -709,7 +708,6 @@ namespace SocketServer
                     return new CModbusReg(addr, CModbusCode.CMBC_WRITE_REGs, (io - 1) * 5 + 3, 2, pvbyte);
 
                 case "OPENONE":
-                    code = new ushort[2];
 
                     code[0] = 2;
                     code[1] = (ushort)time1;
@@ -719,7 +717,6 @@ namespace SocketServer
                     return new CModbusReg(addr, CModbusCode.CMBC_WRITE_REGs, (io - 1) * 5 + 3, 2, pvbyte);
 
                 case "OPRMORE":
-                    code1 = new ushort[3];
                     code1[0] = (ushort)cnt;
                     code1[1] = (ushort)time1;
                     code1[2] = (ushort)time2;
@@ -729,7 +726,6 @@ namespace SocketServer
                     CMethord.Convertu16Tobyte(ref pvbyte, 4, code1[2]);
                     return new CModbusReg(addr, CModbusCode.CMBC_WRITE_REGs, (io - 1) * 5, 3, pvbyte);
                 case "AutoSend":
-                    code1 = new ushort[3];
                     code1[0] = (ushort)cnt;
                     code1[1] = (ushort)time1;
                     code1[2] = (ushort)time2;
