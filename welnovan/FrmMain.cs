@@ -289,7 +289,6 @@ namespace welnovan
                     s.Close();
                 }
                 host.Clear();
-                host = new List<ServiceHost>();
             }
             for (int i = 0; i < sTypes.Length; i++)
             {
@@ -308,7 +307,6 @@ namespace welnovan
                     w.Close();
                 }
                 webhost.Clear();
-                webhost = new List<WebServiceHost>();
             }
             for (int i = 0; i < RTypes.Length; i++)
             {
